@@ -31,6 +31,23 @@ namespace SOSRemote_Client
         readonly PointF[] nos;
         Bitmap tela = null, telaBrilho = null;
 
+        const string NOME_APP = "SOS Remote Client";
+        // Marcador: um PNG 300×120 de uma só cor, no lugar do logótipo que falta.
+        const string LOGO_BASE64 = "iVBORw0KGgoAAAANSUhEUgAAASwAAAB4CAIAAADHd1h3AAABEElEQVR42u3TQQ0AAAjEsBOCYBSiBxnwaFIFS5bqAQ5FAjAhmBAwIZgQMCGYEDAhmBAwIZgQMCGYEDAhmBAwIZgQMCGYEDAhmBAwIZgQMCGYEDAhmBAwIZgQMCGYEDAhmBAwIZgQMCGYEDAhmBAwIZgQMCGYEDAhmBAwIZgQMCGYEDAhmBAwIZgQMCGYEDAhmBAwIZgQMCGYEDAhmBAwIZgQTKgCmBBMCJgQTAiYEEwImBBMCJgQTAiYEEwImBBMCJgQTAiYEEwImBBMCJgQTAiYEEwImBBMCJgQTAiYEEwImBBMCJgQTAiYEEwImBBMCJgQTAiYEEwImBBMCJgQTAiYEEwImBBMCJgQTAiYED5aPsKwYk0rhNgAAAAASUVORK5CYII=";
+        const float ALTURA_LOGO = 142f;
+        // O fade-out começa aos 3.7 s e dura 0.4 s.
+        const float DURACAO = 4.1f;
+        static readonly Color CIANO = Color.FromArgb(168, 238, 255);
+        static readonly Color AZUL = Color.FromArgb(28, 136, 214);
+
+        readonly PointF[] vel;
+        float tAnterior;
+        bool aFechar;
+        int nPart;
+        float[] pAlvoX, pAlvoY, pIniX, pIniY, pAtraso, pRodar;
+        int[] pCor;
+        int[] telaPx;
+
         void Desenhar(Graphics g, float t)
         {
             g.SmoothingMode = SmoothingMode.AntiAlias;

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -73,7 +74,7 @@ namespace SOSRemote_Client
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            try { k = DeviceDpi / 96f; } catch { k = 1f; }
+            try { k = LerDpi(this) / 96f; } catch { k = 1f; }
             ClientSize = new Size((int)(LARGURA * k), (int)(ALTURA * k));
             CenterToScreen();
             try
@@ -85,6 +86,13 @@ namespace SOSRemote_Client
             relogio.Start();
             timer.Start();
         }
+
+        /// <summary>
+        /// DeviceDpi à parte: onde o Mono não o tem, a falta rebenta aqui, dentro do try de quem
+        /// chama, e não no método inteiro.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int LerDpi(Control c) { return c.DeviceDpi; }
 
         /// <summary>
         /// Atualiza a opacidade e move os pontos do fundo; quem sai por uma margem

@@ -11,7 +11,7 @@ namespace SOSRemote_Client
     /// </summary>
     internal static class Idioma
     {
-        private static readonly string ficheiro;
+        internal static readonly string ficheiro;
 
         /// <summary>True quando o idioma escolhido e o ingles.</summary>
         public static bool Ingles { get; private set; }
