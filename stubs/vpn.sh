@@ -30,7 +30,4 @@ ip -n "$ns" link set vpn1 up
 
 ip netns exec "$ns" "$dir/RvControlSvc" "${servico[@]}" &
 pid=$!
-set +e
 ip netns exec "$ns" "$@"
-rc=$?
-exit $rc

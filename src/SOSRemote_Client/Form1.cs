@@ -40,7 +40,6 @@ namespace SOSRemote_Client
             lblCodigo.TextAlign = ContentAlignment.MiddleCenter;
             lblCodigo.Font = new Font("Segoe UI Semibold", 34f * layoutK, FontStyle.Regular, GraphicsUnit.Pixel);
             lblCodigo.BackColor = L_FUNDO;
-            lblCodigo.ForeColor = L_CINZA;
 
             lblStatus = new Label();
             lblStatus.Bounds = LayoutR(20, 134, 380, 40);
