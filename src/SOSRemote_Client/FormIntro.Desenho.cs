@@ -56,8 +56,6 @@ namespace SOSRemote_Client
             g.Clear(BackColor);
             g.ScaleTransform(k, k);
 
-            float cx = CX, cy = CY;
-
             using (GraphicsPath gp = new GraphicsPath())
             {
                 // The ellipse extends well past the 640×400 area, so its darker surround colour
@@ -65,7 +63,7 @@ namespace SOSRemote_Client
                 gp.AddEllipse(-200, -260, LARGURA + 400, ALTURA + 420);
                 using (PathGradientBrush pg = new PathGradientBrush(gp))
                 {
-                    pg.CenterPoint = new PointF(cx, cy);
+                    pg.CenterPoint = new PointF(CX, CY);
                     pg.CenterColor = Color.FromArgb(14, 50, 88);
                     pg.SurroundColors = new Color[] { Color.FromArgb(5, 11, 20) };
                     g.FillRectangle(pg, 0, 0, LARGURA, ALTURA);
@@ -88,7 +86,7 @@ namespace SOSRemote_Client
                     float dx = nos[i].X - nos[j].X, dy = nos[i].Y - nos[j].Y;
                     float d = (float)Math.Sqrt(dx * dx + dy * dy);
                     if (d > 110f) continue;
-                    float rad = Lim(Dist(nos[i], cx, cy) / 170f);
+                    float rad = Lim(Dist(nos[i], CX, CY) / 170f);
                     // The alpha falls linearly to 0 at the 110 cut-off. It is also dimmed near the
                     // centre, reaching full strength only beyond 170 from it. For example, d = 55
                     // with rad and fRede both 1 gives 45.
@@ -103,7 +101,7 @@ namespace SOSRemote_Client
 
             for (int i = 0; i < nos.Length; i++)
             {
-                float rad = Lim(Dist(nos[i], cx, cy) / 170f);
+                float rad = Lim(Dist(nos[i], CX, CY) / 170f);
                 int al = (int)(190f * fRede * rad);
                 if (al > 2)
                 {
@@ -146,12 +144,12 @@ namespace SOSRemote_Client
                 using (GraphicsPath gp = new GraphicsPath())
                 {
                     float r = 120f;
-                    gp.AddEllipse(cx - r, cy - r, r * 2f, r * 2f);
+                    gp.AddEllipse(CX - r, CY - r, r * 2f, r * 2f);
                     using (PathGradientBrush pg = new PathGradientBrush(gp))
                     {
                         pg.CenterColor = Color.FromArgb((int)(120f * fPulso), 30, 140, 220);
                         pg.SurroundColors = new Color[] { Color.FromArgb(0, 30, 140, 220) };
-                        g.FillEllipse(pg, cx - r, cy - r, r * 2f, r * 2f);
+                        g.FillEllipse(pg, CX - r, CY - r, r * 2f, r * 2f);
                     }
                 }
             }
@@ -167,9 +165,9 @@ namespace SOSRemote_Client
                     // throws on that. The rings are a third of a cycle apart, with a period of
                     // 1.7, and grow from a radius of 72 to 222.
                     float desfasagem = (((t - T_LOCK) / 1.7f) + i / 3f) % 1f;
-                    float rAnel = 72f + CY * desfasagem;
+                    float rAnel = 72f + 150f * desfasagem;
                     using (Pen pAnel = new Pen(Color.FromArgb((int)(90f * (1f - desfasagem) * fLock), CIANO), 1.4f))
-                        g.DrawEllipse(pAnel, cx - rAnel, cy - rAnel, rAnel * 2f, rAnel * 2f);
+                        g.DrawEllipse(pAnel, CX - rAnel, CY - rAnel, rAnel * 2f, rAnel * 2f);
                 }
                 float angulo = t * 70f;
                 float rarco = 92f;
@@ -177,14 +175,14 @@ namespace SOSRemote_Client
                 {
                     pArco.StartCap = LineCap.Round;
                     pArco.EndCap = LineCap.Round;
-                    g.DrawArc(pArco, cx - rarco, cy - rarco, rarco * 2f, rarco * 2f, angulo, 60f * fLock);
-                    g.DrawArc(pArco, cx - rarco, cy - rarco, rarco * 2f, rarco * 2f, angulo + 180f, 60f * fLock);
+                    g.DrawArc(pArco, CX - rarco, CY - rarco, rarco * 2f, rarco * 2f, angulo, 60f * fLock);
+                    g.DrawArc(pArco, CX - rarco, CY - rarco, rarco * 2f, rarco * 2f, angulo + 180f, 60f * fLock);
                 }
                 using (Pen pArco2 = new Pen(Color.FromArgb((int)(110f * fLock), CIANO), 2f))
                 {
                     float r2 = 104f;
-                    g.DrawArc(pArco2, cx - r2, cy - r2, r2 * 2f, r2 * 2f, (-angulo * 0.7f) + 30f, 35f * fLock);
-                    g.DrawArc(pArco2, cx - r2, cy - r2, r2 * 2f, r2 * 2f, (-angulo * 0.7f) + 210f, 35f * fLock);
+                    g.DrawArc(pArco2, CX - r2, CY - r2, r2 * 2f, r2 * 2f, (-angulo * 0.7f) + 30f, 35f * fLock);
+                    g.DrawArc(pArco2, CX - r2, CY - r2, r2 * 2f, r2 * 2f, (-angulo * 0.7f) + 210f, 35f * fLock);
                 }
             }
 
@@ -199,7 +197,7 @@ namespace SOSRemote_Client
                 // peaks at 1.05 at T_LOCK + 0.175 and returns to 1.0 at T_LOCK + 0.35.
                 float escala = 1.0f + 0.05f * (float)Math.Sin(Math.PI * Lim((t - T_LOCK) / 0.35f));
                 float flutuar = t > T_LOCK + 0.60f ? (float)Math.Sin((t - T_LOCK - 0.6f) * 2.4f) * 2.2f : 0f;
-                RectangleF rLogo = new RectangleF(cx - (rLogoBase.Width * escala) / 2f, cy - (rLogoBase.Height * escala) / 2f + flutuar, rLogoBase.Width * escala, rLogoBase.Height * escala);
+                RectangleF rLogo = new RectangleF(CX - (rLogoBase.Width * escala) / 2f, CY - (rLogoBase.Height * escala) / 2f + flutuar, rLogoBase.Width * escala, rLogoBase.Height * escala);
 
                 // Save/Restore confines the clip to this draw, so later layers are not cut off.
                 GraphicsState gsim = g.Save();
@@ -280,7 +278,7 @@ namespace SOSRemote_Client
                 // alpha drops from 200 to 0 and its width from 3 to 0.5.
                 float ra = 70f + 170f * Suave(fAnel);
                 using (Pen pa = new Pen(Color.FromArgb((int)(200f * (1f - fAnel)), CIANO), 2.5f * (1f - fAnel) + 0.5f))
-                    g.DrawEllipse(pa, cx - ra, cy - ra, ra * 2f, ra * 2f);
+                    g.DrawEllipse(pa, CX - ra, CY - ra, ra * 2f, ra * 2f);
             }
 
             float foTit = Suave(Lim((t - T_TEXTO) / 0.55f));
@@ -296,7 +294,7 @@ namespace SOSRemote_Client
                     sf.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
                     float wS = g.MeasureString("SOS ", ftS, 1000, sf).Width;
                     float wR = g.MeasureString("Remote", ftR, 1000, sf).Width;
-                    float xT = cx - (wS + wR) / 2f;
+                    float xT = CX - (wS + wR) / 2f;
                     float yT = 238f;
                     GraphicsState gsT = g.Save();
                     // The clip width grows with foTit, so the title is revealed left to right. The
@@ -329,15 +327,15 @@ namespace SOSRemote_Client
                     // This removes the spacing added after the last character, so only the gaps
                     // between letters count when centring.
                     total -= esp;
-                    float x = cx - total / 2f, yb = 284f + 6f * (1f - foLin);
+                    float x = CX - total / 2f, yb = 284f + 6f * (1f - foLin);
                     using (SolidBrush bs = new SolidBrush(Color.FromArgb((int)(220f * foLin), 166, 183, 199)))
                         foreach (char c in sub) { g.DrawString(c.ToString(), ft, bs, x, yb, sf); x += g.MeasureString(c.ToString(), ft, 100, sf).Width + esp; }
                     using (Pen pl = new Pen(Color.FromArgb((int)(170f * foLin), CIANO), 1.5f))
                     {
                         float w = 26f * foLin;
                         float yl = yb + 7f;
-                        g.DrawLine(pl, cx - total / 2f - 12f - w, yl, cx - total / 2f - 12f, yl);
-                        g.DrawLine(pl, cx + total / 2f + 12f, yl, cx + total / 2f + 12f + w, yl);
+                        g.DrawLine(pl, CX - total / 2f - 12f - w, yl, CX - total / 2f - 12f, yl);
+                        g.DrawLine(pl, CX + total / 2f + 12f, yl, CX + total / 2f + 12f + w, yl);
                     }
                 }
             }
