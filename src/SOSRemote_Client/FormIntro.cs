@@ -109,7 +109,7 @@ namespace SOSRemote_Client
                 tAnterior = decorrido;
 
                 if (decorrido < 0.3f) Opacity = decorrido / 0.3f;
-                else if (decorrido > 3.6999998f) Opacity = Math.Max(0, (DURACAO - decorrido) / 0.4f);
+                else if (decorrido > DURACAO - 0.4f) Opacity = Math.Max(0, (DURACAO - decorrido) / 0.4f);
                 else Opacity = 1;
 
                 for (int i = 0; i < nos.Length; i++)
@@ -119,10 +119,10 @@ namespace SOSRemote_Client
 
                     // Points wrap only once they are 20 px outside the area, so they leave fully
                     // before reappearing on the opposite side.
-                    if (x < -20) x = 660f;
-                    if (x > 660f) x = -20;
-                    if (y < -20) y = 420f;
-                    if (y > 420f) y = -20;
+                    if (x < -20) x = LARGURA + 20;
+                    if (x > LARGURA + 20) x = -20;
+                    if (y < -20) y = ALTURA + 20;
+                    if (y > ALTURA + 20) y = -20;
 
                     nos[i] = new PointF(x, y);
                 }
@@ -168,8 +168,8 @@ namespace SOSRemote_Client
                 Random alea = new Random(7);
                 float sc = rLogoBase.Width / mascara.Width;
                 // The grid step in form units, so the landed squares tile the logo without gaps.
-                pPasso = 6f * sc;
-                int k = 0;
+                pPasso = passo * sc;
+                int conta = 0;
                 for (int a = 0; a < lins; a++)
                 for (int b = 0; b < cols; b++)
                 {
@@ -181,24 +181,24 @@ namespace SOSRemote_Client
                     if (px[idx + 3] < 140) continue;
 
                     float lum = (0.11f * px[idx] + 0.59f * px[idx + 1] + 0.30f * px[idx + 2]) / 255f;
-                    int r = (int)(18 + 182f * lum), gC = (int)(90 + 154f * lum), bC = (int)(CY + 105f * lum);
-                    pCor[k] = unchecked((int)0xEB000000) | (r << 16) | (gC << 8) | bC;
+                    int r = (int)(18 + 182f * lum), gC = (int)(90 + 154f * lum), bC = (int)(150 + 105f * lum);
+                    pCor[conta] = unchecked((int)0xEB000000) | (r << 16) | (gC << 8) | bC;
 
-                    pAlvoX[k] = rLogoBase.X + x * sc;
-                    pAlvoY[k] = rLogoBase.Y + y * sc;
+                    pAlvoX[conta] = rLogoBase.X + x * sc;
+                    pAlvoY[conta] = rLogoBase.Y + y * sc;
                     double ang = alea.NextDouble() * Math.PI * 2;
                     float dist = 240 + (float)alea.NextDouble() * 200;
-                    pIniX[k] = CX + (float)Math.Cos(ang) * dist;
+                    pIniX[conta] = CX + (float)Math.Cos(ang) * dist;
                     // The 0.75 factor squashes the start ring into an ellipse.
-                    pIniY[k] = CY + (float)Math.Sin(ang) * dist * 0.75f;
+                    pIniY[conta] = CY + (float)Math.Sin(ang) * dist * 0.75f;
                     // altura is 1 at the top row and 0 at the bottom, so lower particles get a
                     // smaller delay. The delay ranges from 0 to about 0.7 s.
                     float altura = 1f - y / (float)mascara.Height;
-                    pAtraso[k] = altura * 0.45f + (float)alea.NextDouble() * 0.25f;
-                    pRodar[k] = D_VOO + (float)alea.NextDouble() * D_VOO;
-                    k++;
+                    pAtraso[conta] = altura * 0.45f + (float)alea.NextDouble() * 0.25f;
+                    pRodar[conta] = D_VOO + (float)alea.NextDouble() * D_VOO;
+                    conta++;
                 }
-                nPart = k;
+                nPart = conta;
             }
         }
 
@@ -300,14 +300,14 @@ namespace SOSRemote_Client
                 int alfaPart = (int)(255 * Math.Min(1f, vida * 4));
                 // The colour moves from the bright tint toward the logo colour as vida². The alpha
                 // never exceeds the particle's own alpha.
-                Ponto(x, y, Mistura(unchecked((int)0xFFA8EEFF), pCor[i], vida * vida, Math.Min(alfaPart, pCor[i] >> 24 & 255)), tam, w, h);
+                Ponto(x, y, Mistura(CIANO.ToArgb(), pCor[i], vida * vida, Math.Min(alfaPart, pCor[i] >> 24 & 255)), tam, w, h);
                 // Trails are dropped near arrival so landed particles show as single squares.
                 if (vida < 0.95f)
                 {
                     PosicaoParticula(i, Math.Max(0, ease - 0.07f), out float tx, out float ty);
-                    Ponto(tx, ty, Mistura(unchecked((int)0xFFA8EEFF), unchecked((int)0xFFA8EEFF), 0f, alfaPart / 2), tam, w, h);
+                    Ponto(tx, ty, Mistura(CIANO.ToArgb(), CIANO.ToArgb(), 0f, alfaPart / 2), tam, w, h);
                     PosicaoParticula(i, Math.Max(0, ease - 0.14f), out tx, out ty);
-                    Ponto(tx, ty, Mistura(unchecked((int)0xFFA8EEFF), unchecked((int)0xFFA8EEFF), 0f, alfaPart / 5), tam, w, h);
+                    Ponto(tx, ty, Mistura(CIANO.ToArgb(), CIANO.ToArgb(), 0f, alfaPart / 5), tam, w, h);
                 }
                 algumaVez = true;
             }
