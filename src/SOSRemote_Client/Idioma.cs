@@ -247,16 +247,16 @@ namespace SOSRemote_Client
             }
 
             // o botao que desliza
-            RectangleF boto = new RectangleF(pilula.X + inset + pos * metade, pilula.Y + inset, metade, pilula.Height - 2 * inset);
+            RectangleF botao = new RectangleF(pilula.X + inset + pos * metade, pilula.Y + inset, metade, pilula.Height - 2 * inset);
             // The shadow is the same pill shifted down by s and painted first, so the knob covers
             // all of it but the lower edge.
-            using (GraphicsPath p = Pilula(new RectangleF(boto.X, boto.Y + 1f * s, boto.Width, boto.Height)))
+            using (GraphicsPath p = Pilula(new RectangleF(botao.X, botao.Y + 1f * s, botao.Width, botao.Height)))
             using (SolidBrush b = new SolidBrush(Color.FromArgb(70, 0, 0, 0)))
                 g.FillPath(b, p);
-            using (GraphicsPath p = Pilula(boto))
+            using (GraphicsPath p = Pilula(botao))
             {
                 using (LinearGradientBrush gb = new LinearGradientBrush(
-                    new RectangleF(boto.X, boto.Y - 1f, boto.Width, boto.Height + 2), AZUL_CIMA, AZUL_BAIXO,
+                    new RectangleF(botao.X, botao.Y - 1f, botao.Width, botao.Height + 2), AZUL_CIMA, AZUL_BAIXO,
                     LinearGradientMode.Vertical))
                     g.FillPath(gb, p);
                 using (Pen pen = new Pen(Color.FromArgb(60, 255, 255, 255), 1f)) g.DrawPath(pen, p);
