@@ -127,18 +127,18 @@ namespace SOSRemote_Client
             return b;
         }
 
-        private System.Drawing.RectangleF AR(float x, float y, float w, float h)
+        private RectangleF AR(float x, float y, float w, float h)
         {
             // Every coordinate and size is multiplied by the same aK, so the layout keeps its
             // proportions; with aK at 1.5, (10, 20, 100, 40) becomes (15, 30, 150, 60).
-            return new System.Drawing.RectangleF(x * aK, y * aK, w * aK, h * aK);
+            return new RectangleF(x * aK, y * aK, w * aK, h * aK);
         }
 
-        private System.Drawing.Rectangle ARI(float x, float y, float w, float h)
+        private Rectangle ARI(float x, float y, float w, float h)
         {
             // Rounds each component separately, so neighbouring scaled rectangles can end up one
             // pixel apart or overlapping.
-            return System.Drawing.Rectangle.Round(AR(x, y, w, h));
+            return Rectangle.Round(AR(x, y, w, h));
         }
     }
 }
