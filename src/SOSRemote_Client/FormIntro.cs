@@ -282,6 +282,7 @@ namespace SOSRemote_Client
 
             int tam = Math.Max(2, (int)Math.Ceiling(pPasso * k));
             bool algumaVez = false;
+            int ciano = CIANO.ToArgb();
 
             for (int i = 0; i < nPart; i++)
             {
@@ -300,14 +301,14 @@ namespace SOSRemote_Client
                 int alfaPart = (int)(255 * Math.Min(1f, vida * 4));
                 // The colour moves from the bright tint toward the logo colour as vida². The alpha
                 // never exceeds the particle's own alpha.
-                Ponto(x, y, Mistura(CIANO.ToArgb(), pCor[i], vida * vida, Math.Min(alfaPart, pCor[i] >> 24 & 255)), tam, w, h);
+                Ponto(x, y, Mistura(ciano, pCor[i], vida * vida, Math.Min(alfaPart, pCor[i] >> 24 & 255)), tam, w, h);
                 // Trails are dropped near arrival so landed particles show as single squares.
                 if (vida < 0.95f)
                 {
                     PosicaoParticula(i, Math.Max(0, ease - 0.07f), out float tx, out float ty);
-                    Ponto(tx, ty, Mistura(CIANO.ToArgb(), CIANO.ToArgb(), 0f, alfaPart / 2), tam, w, h);
+                    Ponto(tx, ty, Mistura(ciano, ciano, 0f, alfaPart / 2), tam, w, h);
                     PosicaoParticula(i, Math.Max(0, ease - 0.14f), out tx, out ty);
-                    Ponto(tx, ty, Mistura(CIANO.ToArgb(), CIANO.ToArgb(), 0f, alfaPart / 5), tam, w, h);
+                    Ponto(tx, ty, Mistura(ciano, ciano, 0f, alfaPart / 5), tam, w, h);
                 }
                 algumaVez = true;
             }
